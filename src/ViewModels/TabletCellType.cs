@@ -1,0 +1,16 @@
+namespace Igra.ViewModels;
+
+/// <summary>
+/// Defien possible well types
+/// </summary>
+public enum TabletCellType
+{
+    /// <summary>
+    /// Zero marks a well with no assigned role.
+    /// </summary>
+    None = 0,
+    TAntigen = 1,
+    NegativeControl = 2,
+    PositiveControl = 3,
+    Calibrator = 4
+}
