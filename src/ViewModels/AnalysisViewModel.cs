@@ -28,6 +28,7 @@ public partial class AnalysisViewModel : ObservableObject
 
 
     [ObservableProperty, NotifyPropertyChangedFor(nameof(CanPrintReport))]
+    [NotifyCanExecuteChangedFor(nameof(PrintReportByNameCommand)), NotifyCanExecuteChangedFor(nameof(PrintReportByListCommand))]
     private MeasureUnit _measureUnit;
 
     [ObservableProperty]

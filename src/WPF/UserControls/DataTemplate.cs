@@ -1,3 +1,5 @@
+using Igra.ViewModels;
+
 namespace Igra.WPF.UserControls
 {
     /// <summary>
