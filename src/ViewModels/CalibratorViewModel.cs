@@ -37,7 +37,7 @@ namespace Igra.ViewModels
         }
 
         [ObservableProperty]
-        [JsonIgnore]
+        [property: JsonIgnore]
         private double _opticalDensity = 0;
     }
 }

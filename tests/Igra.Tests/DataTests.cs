@@ -93,6 +93,8 @@ public class DataTests
         data.SetCalibrators(new[] { "300", "30", "0" }.Select(x => new CalibratorViewModel { RawGamma = x }));
 
         var json = SessionsService.Serialize(information, data);
+        // The calibrators' optical densities belong to the analysis, not to the file.
+        Assert.DoesNotContain("OpticalDensity", json);
         var openedInformation = new InformationViewModel();
         var openedData = new DataViewModel();
         SessionsService.Deserialize(json, openedInformation, openedData);
