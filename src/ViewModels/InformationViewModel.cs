@@ -12,7 +12,7 @@ namespace Igra.ViewModels;
 public partial class InformationViewModel : ObservableObject
 {
     [ObservableProperty] private string _organization;
-    [ObservableProperty] private TestType _testType = TestType.Igra;
+    [ObservableProperty] private TestType _testType;
 
     /// <summary>
     /// The text the report prints after «Тест:».
