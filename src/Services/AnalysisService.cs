@@ -131,10 +131,13 @@ public static class AnalysisService
 
     private static (double Slope, double Intercept)? Fit(IReadOnlyList<DataPoint> points)
     {
-        var meanX = points.Count > 0 ? points.Average(x => x.X) : 0;
-        var meanY = points.Count > 0 ? points.Average(x => x.Y) : 0;
+        if (points.Count < 2)
+            return null;
+
+        var meanX = points.Average(x => x.X);
+        var meanY = points.Average(x => x.Y);
         var sxx = points.Sum(x => (x.X - meanX) * (x.X - meanX));
-        if (points.Count < 2 || sxx == 0)
+        if (sxx == 0)
             return null;
 
         var slope = points.Sum(x => (x.X - meanX) * (x.Y - meanY)) / sxx;
