@@ -58,7 +58,7 @@ public static class AnalysisService
         var scatter = new ScatterSeries { MarkerType = MarkerType.Circle };
         scatter.Points.AddRange(points.Select(x => new ScatterPoint(x.X, x.Y)));
         plot.Series.Add(scatter);
-        if (fit is { } line && points.Count > 0)
+        if (fit is { } line)
         {
             var minimum = points.Min(x => x.X);
             var maximum = points.Max(x => x.X);
