@@ -8,7 +8,7 @@ namespace Igra;
 public static class Utilities
 {
     /// <summary>
-    /// Reads "0.5" and "0,5" alike, as CalibratorViewModel.Gamma does.
+    /// Reads "0.5" and "0,5" alike in any locale (CalibratorViewModel.Gamma reads its text here too).
     /// </summary>
     public static bool TryParseDouble(string text, out double value)
     {

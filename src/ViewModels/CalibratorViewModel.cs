@@ -25,11 +25,10 @@ namespace Igra.ViewModels
         {
             get
             {
-                string _dec = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 // Both '.' and ',' are mapped to the current culture's decimal separator before
                 // parsing, so "12.5" and "12,5" read alike in any locale; unparsable or empty text
                 // yields 0.
-                if (!double.TryParse(RawGamma.Trim().Replace(".", _dec).Replace(",", _dec), NumberStyles.Number, null, out var res))
+                if (!Utilities.TryParseDouble(RawGamma, out var res))
                     return 0.0;
                 return res;
             }
