@@ -294,7 +294,7 @@ public class ReoGridReportBehavior : Behavior<ReoGridControl>
         // same row heights, merges, borders and page breaks built here.
         control.Save(path, FileFormat.Excel2007, Encoding.UTF8);
 
-        var process = new Process
+        using var process = new Process
         {
             StartInfo = { UseShellExecute = true, FileName = path, CreateNoWindow = true, Verb = "print" }
         };

@@ -43,7 +43,8 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
 
     /// <summary>
     /// The weak event manager subscribes to the collection without the collection holding this
-    /// behavior alive. The handler moves from the old collection to the new one.
+    /// behavior alive. The handler moves from the old collection to the new one, and a loaded sheet
+    /// drops the old rows for the new collection's.
     /// </summary>
     private static void OnResultsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
     {
@@ -55,6 +56,14 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
 
         if (e.NewValue is ObservableCollection<ResultViewModel> newViewModels)
             CollectionChangedEventManager.AddHandler(newViewModels, behavior.Results_CollectionChanged);
+
+        if (behavior.AssociatedObject is { IsLoaded: true } reoGrid)
+        {
+            // One blank row is left, as SetupWorksheet leaves it, before the new results are applied.
+            reoGrid.CurrentWorksheet.InsertRows(0, 1);
+            reoGrid.CurrentWorksheet.SetRows(1);
+            behavior.ApplyResults();
+        }
     }
 
     private static void OnSaveToExcelObservableChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -383,6 +392,8 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
             Width = (int)analysis.Plot.Width,
             Height = (int)analysis.Plot.Height,
         }.Export(analysis.Plot, stream);
+        // The exporter leaves the stream at the end of the image, so it is read back from the start.
+        stream.Position = 0;
         ImageObject image = new ImageObject(
             System.Windows.Media.Imaging.BitmapFrame.Create(
                 stream,
@@ -461,11 +472,16 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
                     // item being added.
                     _ignoreCellDataChanged = true;
 
+                    // An empty collection leaves the blank row of SetupWorksheet, which the first
+                    // new item takes.
+                    bool blankRow = worksheet.Rows > Results!.Count - e.NewItems.Count;
                     foreach (ResultViewModel item in e.NewItems)
                     {
                         // New items always go to the end of the sheet, so the row index equals the
                         // item's position only when the collection is appended to.
-                        worksheet.AppendRows(1);
+                        if (!blankRow)
+                            worksheet.AppendRows(1);
+                        blankRow = false;
                         int row = worksheet.Rows - 1;
                         worksheet.SetRowsHeight(row, 1, 30);
                         DoAddResult(worksheet, row, item);
@@ -478,7 +494,7 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
                 
                 break;
             case NotifyCollectionChangedAction.Remove:
-                worksheet.DeleteRows(worksheet.Rows - 1, 1);
+                worksheet.DeleteRows(e.OldStartingIndex, e.OldItems!.Count);
                 break;
         }
     }

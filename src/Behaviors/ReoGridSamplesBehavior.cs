@@ -67,6 +67,15 @@ namespace Igra.Behaviors
       {
         CollectionChangedEventManager.AddHandler(newCollection, attachment.Samples_CollectionChanged);
       }
+
+      // A loaded sheet drops the old collection's rows, leaving one blank row as SetupWorksheet
+      // does, and takes the new collection's samples.
+      if (attachment.AssociatedObject is { IsLoaded: true } gridControl)
+      {
+        gridControl.CurrentWorksheet.InsertRows(0, 1);
+        gridControl.CurrentWorksheet.SetRows(1);
+        attachment.ApplySamples();
+      }
     }
 
     private void ReoGrid_Loaded(object sender, RoutedEventArgs e)
@@ -313,11 +322,19 @@ namespace Igra.Behaviors
           {
             _ignoreCellDataChanged = true;
 
+            // An empty collection leaves the blank row of SetupWorksheet, which the first new
+            // sample takes.
+            bool blankRow = worksheet.Rows > Samples.Count - e.NewItems.Count;
             // Each new item is appended at the end regardless of e.NewStartingIndex, so rows match
             // the collection only when items are added at the end.
             foreach (SampleViewModel sample in e.NewItems)
             {
-              worksheet.AppendRows(1);
+              if (!blankRow)
+              {
+                worksheet.AppendRows(1);
+              }
+
+              blankRow = false;
               int r = worksheet.Rows - 1;
               worksheet.SetRowsHeight(r, 1, 30);
               DoAddSample(worksheet, r, sample);
@@ -331,11 +348,10 @@ namespace Igra.Behaviors
           break;
         }
 
-        // Always deletes the last row, whatever item was removed. The row count stays right, but
-        // the remaining rows are not re-read.
+        // Deletes the rows of the removed items, so the rows after them keep matching the collection.
         case NotifyCollectionChangedAction.Remove:
         {
-          worksheet.DeleteRows(worksheet.Rows - 1, 1);
+          worksheet.DeleteRows(e.OldStartingIndex, e.OldItems.Count);
           break;
         }
       }
@@ -371,6 +387,11 @@ namespace Igra.Behaviors
 
     private void SetSampleProperty(Cell cell)
     {
+      if (_ignoreCellDataChanged)
+      {
+        return;
+      }
+
       int r = cell.Row;
       int c = cell.Column;
       ObservableCollection<SampleViewModel> samples = Samples;

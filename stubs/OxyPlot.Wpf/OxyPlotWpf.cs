@@ -16,13 +16,9 @@ public class PngExporter
     public int Width { get; set; }
     public int Height { get; set; }
 
-    // Rewinds a seekable stream to where the image starts, so it can be read back at once.
-    public void Export(IPlotModel model, Stream stream)
-    {
-        long start = stream.CanSeek ? stream.Position : 0;
+    // Leaves the stream at the end of the image, as a writer does.
+    public void Export(IPlotModel model, Stream stream) =>
         new OxyPlot.SkiaSharp.PngExporter { Width = Width, Height = Height }.Export(model, stream);
-        if (stream.CanSeek) stream.Position = start;
-    }
 }
 
 public class PlotView : Decorator, IPlotView
@@ -75,6 +71,7 @@ public class PlotView : Decorator, IPlotView
         }
         using var stream = new MemoryStream();
         new PngExporter { Width = width, Height = height }.Export(Model, stream);
+        stream.Position = 0;
         _image.Source = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
     }
 
