@@ -472,16 +472,15 @@ internal class ReoGridResultsBehavior : Behavior<ReoGridControl>
                     // item being added.
                     _ignoreCellDataChanged = true;
 
-                    // An empty collection leaves the blank row of SetupWorksheet, which the first
-                    // new item takes.
-                    bool blankRow = worksheet.Rows > Results!.Count - e.NewItems.Count;
+                    // An empty collection leaves the blank row of SetupWorksheet; it is dropped so
+                    // the first new item takes row 0.
+                    if (worksheet.Rows > Results!.Count - e.NewItems.Count)
+                        worksheet.DeleteRows(0, 1);
                     foreach (ResultViewModel item in e.NewItems)
                     {
                         // New items always go to the end of the sheet, so the row index equals the
                         // item's position only when the collection is appended to.
-                        if (!blankRow)
-                            worksheet.AppendRows(1);
-                        blankRow = false;
+                        worksheet.AppendRows(1);
                         int row = worksheet.Rows - 1;
                         worksheet.SetRowsHeight(row, 1, 30);
                         DoAddResult(worksheet, row, item);

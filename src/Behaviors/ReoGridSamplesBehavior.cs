@@ -322,19 +322,18 @@ namespace Igra.Behaviors
           {
             _ignoreCellDataChanged = true;
 
-            // An empty collection leaves the blank row of SetupWorksheet, which the first new
-            // sample takes.
-            bool blankRow = worksheet.Rows > Samples.Count - e.NewItems.Count;
+            // An empty collection leaves the blank row of SetupWorksheet; it is dropped so the
+            // first new sample takes row 0.
+            if (worksheet.Rows > Samples.Count - e.NewItems.Count)
+            {
+              worksheet.DeleteRows(0, 1);
+            }
+
             // Each new item is appended at the end regardless of e.NewStartingIndex, so rows match
             // the collection only when items are added at the end.
             foreach (SampleViewModel sample in e.NewItems)
             {
-              if (!blankRow)
-              {
-                worksheet.AppendRows(1);
-              }
-
-              blankRow = false;
+              worksheet.AppendRows(1);
               int r = worksheet.Rows - 1;
               worksheet.SetRowsHeight(r, 1, 30);
               DoAddSample(worksheet, r, sample);
