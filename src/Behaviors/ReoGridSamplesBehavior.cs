@@ -51,7 +51,7 @@ namespace Igra.Behaviors
     private static void OnSamplesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       // Guards the cast; any other owner type is ignored.
-      if ((d as ReoGridSamplesBehavior) is not ReoGridSamplesBehavior attachment)
+      if (d is not ReoGridSamplesBehavior attachment)
       {
         return;
       }

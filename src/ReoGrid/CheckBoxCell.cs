@@ -43,8 +43,8 @@ public class CheckBoxCell : unvell.ReoGrid.CellTypes.CheckBoxCell
         DrawBackground();
         
         // Content is painted only when it has some width or height.
-        if ((this as ContentCellBody).ContentBounds.Width > 0 || (this as ContentCellBody).ContentBounds.Height > 0)
-            (this as ContentCellBody).OnContentPaint(dc);
+        if (ContentBounds.Width > 0 || ContentBounds.Height > 0)
+            OnContentPaint(dc);
 
         void DrawBackground()
         {
