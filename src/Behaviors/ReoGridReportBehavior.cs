@@ -486,13 +486,12 @@ public class ReoGridReportBehavior : Behavior<ReoGridControl>
         worksheet.SetRowsHeight(row, 1, 105);
         worksheet.RowHeaders[row].IsAutoHeight = false;
         worksheet.MergeRange(row, 2, 1, 8);
-        var cell = worksheet.Cells[row, 2];
         // Rich text is built so the organism name can be set in italics within the sentence. Its
         // default font repeats the sheet-wide Times New Roman 11 because RichText carries its own
         // defaults. The thresholds printed here are fixed text: under 8 is negative, 8 to 9 is
         // intermediate, 9 and above is positive. The Interpretation shown per patient comes from
         // ResultViewModel and is not checked against them here.
-        cell.Data = new RichText
+        worksheet.Cells[row, 2].Data = new RichText
         {
             DefaultFontName = "Times New Roman",
             DefaultFontSize = 11,
@@ -719,8 +718,7 @@ public class ReoGridReportBehavior : Behavior<ReoGridControl>
         worksheet.SetRowsHeight(row, 1, 105);
         worksheet.RowHeaders[row].IsAutoHeight = false;
         worksheet.MergeRange(row, 2, 1, 8);
-        var cell = worksheet.Cells[row, 2];
-        cell.Data = new RichText
+        worksheet.Cells[row, 2].Data = new RichText
         {
             DefaultFontName = "Times New Roman",
             DefaultFontSize = 11,
@@ -953,8 +951,7 @@ public class ReoGridReportBehavior : Behavior<ReoGridControl>
         worksheet.SetRowsHeight(row, 1, 105);
         worksheet.RowHeaders[row].IsAutoHeight = false;
         worksheet.MergeRange(row, 2, 1, 8);
-        var cell = worksheet.Cells[row, 2];
-        cell.Data = new RichText
+        worksheet.Cells[row, 2].Data = new RichText
         {
             DefaultFontName = "Times New Roman",
             DefaultFontSize = 11,

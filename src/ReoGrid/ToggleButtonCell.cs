@@ -94,19 +94,13 @@ public class ToggleButtonCell : ButtonCell
 
     private Color GetBackgroundColor()
     {
-        Color color;
-
         if (_sample.IsChecked)
         {
             // Throws if the resource is missing from the application resources.
-            color = (Color)Application.Current.FindResource("SystemAccentColorSecondary");
-        }
-        else
-        {
-            color = Color.FromArgb(255, 250, 250, 250);
+            return (Color)Application.Current.FindResource("SystemAccentColorSecondary");
         }
 
-        return color;
+        return Color.FromArgb(255, 250, 250, 250);
     }
 
     private SolidColor GetForegroundColor()

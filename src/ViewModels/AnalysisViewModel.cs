@@ -214,8 +214,7 @@ public partial class AnalysisViewModel : ObservableObject
                 Filter = "*.*|*.*",
                 FileName = name,
             };
-            var res = dialog.ShowDialog();
-            if (res != true) return;
+            if (dialog.ShowDialog() != true) return;
 
             path = dialog.FileName;
         }
