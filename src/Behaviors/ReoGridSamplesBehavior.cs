@@ -51,7 +51,7 @@ namespace Igra.Behaviors
     private static void OnSamplesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       // Guards the cast; any other owner type is ignored.
-      if (d is not ReoGridSamplesBehavior attachment)
+      if (d is not ReoGridSamplesBehavior behavior)
       {
         return;
       }
@@ -60,21 +60,21 @@ namespace Igra.Behaviors
       {
         // Weak event manager, so a replaced collection neither keeps this behavior alive nor keeps
         // updating the grid.
-        CollectionChangedEventManager.RemoveHandler(oldCollection, attachment.Samples_CollectionChanged);
+        CollectionChangedEventManager.RemoveHandler(oldCollection, behavior.Samples_CollectionChanged);
       }
 
       if (e.NewValue is ObservableCollection<SampleViewModel> newCollection)
       {
-        CollectionChangedEventManager.AddHandler(newCollection, attachment.Samples_CollectionChanged);
+        CollectionChangedEventManager.AddHandler(newCollection, behavior.Samples_CollectionChanged);
       }
 
       // A loaded sheet drops the old collection's rows, leaving one blank row as SetupWorksheet
       // does, and takes the new collection's samples.
-      if (attachment.AssociatedObject is { IsLoaded: true } gridControl)
+      if (behavior.AssociatedObject is { IsLoaded: true } gridControl)
       {
         gridControl.CurrentWorksheet.InsertRows(0, 1);
         gridControl.CurrentWorksheet.SetRows(1);
-        attachment.ApplySamples();
+        behavior.ApplySamples();
       }
     }
 
@@ -242,11 +242,11 @@ namespace Igra.Behaviors
       DataObject dataObject = new DataObject();
 
       // copy the PartialGrid data in the legal format
-      object riskyData = clipboardDataObject.GetData(_originalPartialGridIdentity);
+      object partialGridData = clipboardDataObject.GetData(_originalPartialGridIdentity);
       // Copies with no grid payload keep only their text.
-      if (riskyData is not null)
+      if (partialGridData is not null)
       {
-        dataObject.SetData(_disguisedPartialGridIdentity, riskyData);
+        dataObject.SetData(_disguisedPartialGridIdentity, partialGridData);
       }
 
       // copy "normal" text in the clipboard If we officially support copy/paste text to other programs, we should be copying the rich text here
@@ -268,10 +268,10 @@ namespace Igra.Behaviors
       DataObject dataObject = new DataObject();
 
       // copy the PartialGrid data in the legal format
-      object riskyData = clipboardDataObject.GetData(_disguisedPartialGridIdentity);
-      if (riskyData is not null)
+      object partialGridData = clipboardDataObject.GetData(_disguisedPartialGridIdentity);
+      if (partialGridData is not null)
       {
-        dataObject.SetData(_originalPartialGridIdentity, riskyData);
+        dataObject.SetData(_originalPartialGridIdentity, partialGridData);
       }
 
       // copy "normal" text in the clipboard If we officially support copy/paste text to other programs, we should be copying the rich text here

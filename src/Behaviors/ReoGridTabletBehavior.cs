@@ -223,14 +223,14 @@ namespace Igra.Behaviors
 
             // After a copy the grid data is moved under the disguised format, so later changes to
             // grid values do not wipe what was copied.
-            sheet.AfterCopy += (c, d) => ConcealClipboard();
+            sheet.AfterCopy += (_, _) => ConcealClipboard();
             // The cut step needs the grid's own clipboard format in place, so the concealed data
             // is restored first and concealed again once the cut is done.
-            sheet.BeforeCut += (c, d) =>
+            sheet.BeforeCut += (_, _) =>
             {
                 RevealClipboard();
             };
-            sheet.AfterCut += (c, d) =>
+            sheet.AfterCut += (_, _) =>
             {
                 ConcealClipboard();
                 // A cut clears the styles of the cut cells, so the dotted outline of the top-left
@@ -249,7 +249,7 @@ namespace Igra.Behaviors
 
             // Publishes the starting selection before the change handler is hooked up.
             SelectionRange = sheet.SelectionRange;
-            sheet.SelectionRangeChanged += (c, d) =>
+            sheet.SelectionRangeChanged += (_, _) =>
             {
                 SelectionRange = sheet.SelectionRange;
             };

@@ -11,9 +11,9 @@ public class MultiplyConverter : ValueConverters.SingletonConverterBase<Multiply
 {
     protected override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        var number1 = System.Convert.ToDouble(value);
+        var number = System.Convert.ToDouble(value);
         // The parameter is read with invariant culture, so "0.5" works whatever the UI locale is.
-        var number2 = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
-        return number1 * number2;
+        var factor = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
+        return number * factor;
     }
 }

@@ -171,9 +171,9 @@ public partial class AnalysisViewModel : ObservableObject
         // Clearing first keeps an earlier selection from adding up; if nothing is checked, the
         // report is empty.
         report.Results.Clear();
-        foreach (var x in Results.Where(x => x.IsChecked))
+        foreach (var result in Results.Where(x => x.IsChecked))
         {
-            report.Results.Add(x);
+            report.Results.Add(result);
         }
 
         // The page switches last, so the report is complete before it shows.
@@ -189,9 +189,9 @@ public partial class AnalysisViewModel : ObservableObject
         report.ByName = false;
         report.ByList = true;
         report.Results.Clear();
-        foreach (var x in Results.Where(x => x.IsChecked))
+        foreach (var result in Results.Where(x => x.IsChecked))
         {
-            report.Results.Add(x);
+            report.Results.Add(result);
         }
 
         session.SelectedPage = report;

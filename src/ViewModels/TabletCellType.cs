@@ -1,7 +1,7 @@
 namespace Igra.ViewModels;
 
 /// <summary>
-/// Defien possible well types
+/// Defines possible well types.
 /// </summary>
 public enum TabletCellType
 {
